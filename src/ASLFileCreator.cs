@@ -18,10 +18,6 @@ namespace UnityASLGen.Helpers
 			Title = "Save file..."
 		};
 
-		public ASLFileCreator()
-		{
-		}
-
 		public void Generate()
 		{
 			// The suggested file name is the process name without spaces, e.g. "My Game" becomes
@@ -52,7 +48,7 @@ namespace UnityASLGen.Helpers
 			// More than five extra loads go one per indented line; up to five stay inline, e.g. "
 			// "A", "B" ".
 			string pauses = ExtraLoads.Length == 0 ? string.Empty :
-				(ExtraLoads.Length) > 5 ? Properties.Resources.AdditionalPauses.Replace("$Scenes$", "\n" + string.Join(",\n", ExtraLoads.Select(sc => "        \"" + sc + "\"")) + "\n    ") :
+				ExtraLoads.Length > 5 ? Properties.Resources.AdditionalPauses.Replace("$Scenes$", "\n" + string.Join(",\n", ExtraLoads.Select(sc => "        \"" + sc + "\"")) + "\n    ") :
 				Properties.Resources.AdditionalPauses.Replace("$Scenes$", " " + string.Join(", ", ExtraLoads.Select(sc => "\"" + sc + "\"")) + " ");
 
 			// The settings collection, like ShutdownBlock, appears only when split scenes exist.
