@@ -45,8 +45,8 @@ namespace UnityASLGen.Helpers
 
 			string content = SplitFrom.Length == 0 ? string.Empty :
 				Properties.Resources.SplitScenes.Replace("$Scenes$", string.Join(",\n", SplitFrom.Select(sc => "        \"" + sc + "\"")));
-			// More than five extra loads go one per indented line; up to five stay inline, e.g. "
-			// "A", "B" ".
+			// More than five extra loads go one per indented line; up to five stay inline,
+			// e.g. " "A", "B" ".
 			string pauses = ExtraLoads.Length == 0 ? string.Empty :
 				ExtraLoads.Length > 5 ? Properties.Resources.AdditionalPauses.Replace("$Scenes$", "\n" + string.Join(",\n", ExtraLoads.Select(sc => "        \"" + sc + "\"")) + "\n    ") :
 				Properties.Resources.AdditionalPauses.Replace("$Scenes$", " " + string.Join(", ", ExtraLoads.Select(sc => "\"" + sc + "\"")) + " ");
@@ -95,9 +95,9 @@ namespace UnityASLGen.Helpers
 
 			// The leading newline and trailing "&&" put this clause in front of the template's
 			// split condition.
-			string toString = string.IsNullOrEmpty(SplitTo) ? string.Empty : "\n        current.NextScene == \"" + SplitTo + "\" &&";
+			string toCondition = string.IsNullOrEmpty(SplitTo) ? string.Empty : "\n        current.NextScene == \"" + SplitTo + "\" &&";
 			return Properties.Resources.SplitBlock
-				.Replace("$ToCondition$", toString);
+				.Replace("$ToCondition$", toCondition);
 		}
 
 		private string ResetBlock()
